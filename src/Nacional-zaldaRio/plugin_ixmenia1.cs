@@ -553,7 +553,7 @@ namespace plugins
                 //substituida
                 string mensagemNotaCancelada2 = "";
                 string strSerie = Funcoes.FunGenericas.BuscaChaveConfigurador(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item).Trim();
-                InutilizaNumeroNotaViaCancel(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item, strSerie, Funcoes.FunGenericas.retornaNumeroNfse(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero), url, certificado, ref mensagemNotaCancelada2, envio);
+                InutilizaNumeroNotaViaCancel(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item, strSerie, retornaNumeroNfse(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero), url, certificado, ref mensagemNotaCancelada2, envio);
                 resposta = mensagemNotaCancelada2;
             }
             else
@@ -1178,7 +1178,7 @@ namespace plugins
             nfse_ixmenia1.pedidoLoteNFSe emissao = new nfse_ixmenia1.pedidoLoteNFSe();
             emissao.versao = "1.0";
             emissao.CNPJ = orig.Prestador.CpfCnpj.Item;
-            emissao.notaInicial = Funcoes.FunGenericas.retornaNumeroNfse(orig.Faixa.NumeroNfseInicial.Trim());
+            emissao.notaInicial = retornaNumeroNfse(orig.Faixa.NumeroNfseInicial.Trim());
             emissao.notaFinal = emissao.notaInicial;
             emissao.serieNotaFiscal = serie;
 
@@ -1189,7 +1189,7 @@ namespace plugins
             string strSerie = Funcoes.FunGenericas.BuscaChaveConfigurador(orig.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item);
             nfsecomum.Log.WriteLine("serie:" + strSerie);
             nfse_ixmenia1.pedCancelaNFSe emissao = new nfse_ixmenia1.pedCancelaNFSe();
-            string strnota = Funcoes.FunGenericas.retornaNumeroNfse(orig.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
+            string strnota = retornaNumeroNfse(orig.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
             int numero = Convert.ToInt32(strnota);
             string[] registros = { orig.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item, ".", strSerie.Trim(), ".", numero.ToString() };
             string refProtNF = String.Concat(registros);
@@ -1468,7 +1468,7 @@ namespace plugins
             DATACORR = elemList2[0].InnerText;
 
             string retorno = "<RetCancelamento><NfseCancelamento versao=\"2.01\"><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse>" +
-            "<Numero>" + Funcoes.FunGenericas.retornaNumeroNfse(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero) + "</Numero>" +
+            "<Numero>" + retornaNumeroNfse(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero) + "</Numero>" +
             "<CpfCnpj><Cnpj>" + CPFCNPJ + "</Cnpj></CpfCnpj>" +
             "<InscricaoMunicipal>" + envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal + "</InscricaoMunicipal>" +
             "<CodigoMunicipio>" + envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CodigoMunicipio.ToString() + "</CodigoMunicipio>" +
@@ -1489,7 +1489,7 @@ namespace plugins
 
 
             string retorno = "<RetCancelamento xmlns=\"\"><NfseCancelamento versao=\"2.01\"><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse>" +
-            "<Numero>" + Funcoes.FunGenericas.retornaNumeroNfse(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero) + "</Numero>" +
+            "<Numero>" + retornaNumeroNfse(envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero) + "</Numero>" +
             "<CpfCnpj><Cnpj>" + CPFCNPJ + "</Cnpj></CpfCnpj>" +
             "<InscricaoMunicipal>" + envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal + "</InscricaoMunicipal>" +
             "<CodigoMunicipio>" + envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CodigoMunicipio.ToString() + "</CodigoMunicipio>" +
@@ -1524,7 +1524,7 @@ namespace plugins
             string numeroNfse = "";
             if (!Funcoes.FunGenericas.CarregaParamNumeroNotaPrefeitura(cnpj))
             {
-                numeroNfse = Funcoes.FunGenericas.retornaNumeroNfse(elemList[0].InnerText);
+                numeroNfse = retornaNumeroNfse(elemList[0].InnerText);
             }
             else
                 numeroNfse = elemList[0].InnerText;

@@ -924,4 +924,67 @@ namespace nfse_ixmenia1 {
         [System.Xml.Serialization.XmlElementAttribute("fat")]
         public fat[] fat;
     }
+
+    [System.Xml.Serialization.XmlRootAttribute(Namespace = "", IsNullable = false)]
+    public class envioLote {
+        [System.Xml.Serialization.XmlElementAttribute(DataType = "token")]
+        public string CNPJ;
+
+        public string dhTrans;
+
+        [System.Xml.Serialization.XmlElementAttribute("NFS-e")]
+        public NFSe[] NFSe;
+
+        [System.Xml.Serialization.XmlElementAttribute(Namespace = "http://www.w3.org/2000/09/xmldsig#")]
+        public SignatureType Signature;
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        [System.ComponentModel.DefaultValueAttribute("1.0")]
+        public string versao = "1.0";
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(TypeName = "NFS-e")]
+    [System.Xml.Serialization.XmlRootAttribute("NFS-e", Namespace = "", IsNullable = false)]
+    public class NFSe {
+        public infNFSe infNFSe;
+    }
+
+    [System.Xml.Serialization.XmlRootAttribute(Namespace = "", IsNullable = false)]
+    public class infNFSe {
+        public Id Id;
+
+        public prest prest;
+
+        public TomS TomS;
+
+        [System.Xml.Serialization.XmlElementAttribute("det")]
+        public det[] det;
+
+        public total total;
+
+        [System.Xml.Serialization.XmlElementAttribute(DataType = "token")]
+        public string infAdicLT;
+
+        [System.Xml.Serialization.XmlElementAttribute("infAdic")]
+        public string[] infAdic;
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string versao;
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(IncludeInSchema = false)]
+    public enum ItemChoiceType {
+        CNPJ,
+
+        CPF,
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.w3.org/2000/09/xmldsig#")]
+    public enum TTransformURI {
+        [System.Xml.Serialization.XmlEnumAttribute("http://www.w3.org/2000/09/xmldsig#enveloped-signature")]
+        httpwwww3org200009xmldsigenvelopedsignature,
+
+        [System.Xml.Serialization.XmlEnumAttribute("http://www.w3.org/TR/2001/REC-xml-c14n-20010315")]
+        httpwwww3orgTR2001RECxmlc14n20010315,
+    }
 }
