@@ -3,7 +3,6 @@
 // assinatura dos pedidos e faz o trabalho das cinco operações que o plug-in chama, com o estado em memória.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -24,7 +23,6 @@ namespace ServicosNfse
         {
             public XElement Xml;
             public string Chave;
-            public bool Cancelada;
         }
 
         HttpListener listener;
@@ -192,19 +190,17 @@ namespace ServicosNfse
             long inicial, final;
             long.TryParse((string)pedidoLoteNFSe.Element("notaInicial"), out inicial);
             long.TryParse((string)pedidoLoteNFSe.Element("notaFinal"), out final);
-            if (recusa != null)
-                return Resposta("resPedidoLoteNFSe", new XElement("CNPJ", cnpj), new XElement("dhRecbto", Agora()), new XElement("sit", "200"), new XElement("mot", recusa));
-
             List<XElement> encontradas = new List<XElement>();
-            for (long numero = inicial; numero <= final; numero++)
+            for (long numero = inicial; recusa == null && numero <= final; numero++)
             {
                 Nota nota;
                 if (notas.TryGetValue(cnpj + "|" + serie + "|" + numero, out nota))
                     encontradas.Add(nota.Xml);
             }
-            if (encontradas.Count == 0)
-                return Resposta("resPedidoLoteNFSe", new XElement("CNPJ", cnpj), new XElement("dhRecbto", Agora()), new XElement("sit", "200"),
-                    new XElement("mot", "Erro 0401 - Nenhuma NFS-e da série " + serie + " entre os números " + inicial + " e " + final));
+            if (recusa == null && encontradas.Count == 0)
+                recusa = "Erro 0401 - Nenhuma NFS-e da série " + serie + " entre os números " + inicial + " e " + final;
+            if (recusa != null)
+                return Resposta("resPedidoLoteNFSe", new XElement("CNPJ", cnpj), new XElement("dhRecbto", Agora()), new XElement("sit", "200"), new XElement("mot", recusa));
             return Resposta("resPedidoLoteNFSe", new XElement("CNPJ", cnpj), new XElement("dhRecbto", Agora()), encontradas, new XElement("sit", "100"));
         }
 
@@ -215,12 +211,11 @@ namespace ServicosNfse
             Nota nota = notas.Where(n => n.Key.StartsWith(cnpj + "|") && n.Value.Chave == chave).Select(n => n.Value).FirstOrDefault();
             if (recusa == null && nota == null)
                 recusa = "Erro 0501 - NFS-e de chave de acesso " + chave + " não encontrada";
-            else if (recusa == null && nota.Cancelada)
+            else if (recusa == null && (string)nota.Xml.Element("infNFSe").Element("Id").Element("cancelada") == "S")
                 recusa = "Erro 0502 - NFS-e de chave de acesso " + chave + " já está cancelada";
             if (recusa != null)
                 return Resposta("resCancelaNFSe", new XElement("CNPJ", cnpj), new XElement("chvAcessoNFS-e", chave), new XElement("dhRecbto", Agora()), new XElement("sit", "200"), new XElement("mot", recusa));
 
-            nota.Cancelada = true;
             nota.Xml.Element("infNFSe").Element("Id").SetElementValue("cancelada", "S");
             return Resposta("resCancelaNFSe", new XElement("CNPJ", cnpj), new XElement("chvAcessoNFS-e", chave), new XElement("dhRecbto", Agora()),
                 new XElement("nProt", ++ultimoProtocolo), new XElement("sit", "100"));
