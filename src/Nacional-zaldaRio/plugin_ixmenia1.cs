@@ -441,7 +441,9 @@ namespace plugins
                     // INUTILIZA NUMERO DA NOTA
                     string listaErro2 = "";
                     int numero = Convert.ToInt32(envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero);
-                    InutilizaNumeroNota(envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie.Trim(), numero.ToString(), url, certificado, ref listaErro2);
+                    string temComplemento = Funcoes.FunGenericas.BuscaComplementosConfigurador(envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, "inutiliza_automaticamente");
+                    if ((temComplemento.Equals("")) || (temComplemento.ToUpper().Equals("S")))
+                        InutilizaNumeroNota(envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie.Trim(), numero.ToString(), url, certificado, ref listaErro2);
                     if (!listaErro2.Equals(""))
                         resposta = resposta.Replace("</ListaMensagemRetorno>", listaErro2 + "</ListaMensagemRetorno>");
                 }
@@ -851,9 +853,9 @@ namespace plugins
             Inf_NFSe.Id.nNFSe = nota.ToString();
             Inf_NFSe.Id.serie = rps.IdentificacaoRps.Serie;
             Inf_NFSe.Id.tpNF = "1";
-            envioLote.dhTrans = rps.DataEmissao.ToString("yyyy-MM-dd hh:mm:ss");
+            envioLote.dhTrans = rps.DataEmissao.ToString("yyyy-MM-dd HH:mm:ss");
             Inf_NFSe.Id.dEmi = rps.DataEmissao;
-            Inf_NFSe.Id.hEmi = rps.DataEmissao.ToString("hh:mm");
+            Inf_NFSe.Id.hEmi = rps.DataEmissao.ToString("HH:mm");
             string refNF = MontaChaveAcesso(envio.ComplementoLote.DadosPrestador.Endereco.Uf, envioLote.CNPJ, Inf_NFSe.Id.serie,
                 Inf_NFSe.Id.nNFSe, lote.ToString());
             Inf_NFSe.Id.refNF = refNF;
@@ -936,7 +938,8 @@ namespace plugins
                     Tomador.ender.xPais = "Brasil";
             }
             Tomador.IE = envio.ComplementoRps[0].InscricaoEstadualTomador; 
-            Tomador.IM = T.IdentificacaoTomador.InscricaoMunicipal;
+            if (T.IdentificacaoTomador != null)
+                Tomador.IM = T.IdentificacaoTomador.InscricaoMunicipal;
             if (T.Contato != null)
             {
                 Tomador.fone = T.Contato.Telefone;
@@ -1000,11 +1003,16 @@ namespace plugins
             nfsetipos.tcValoresDeclaracaoServico v = ListaServicos.Valores;
             int qtdSevicos = quantidadeServicos(envio, rps.IdentificacaoRps.Numero);
             Inf_NFSe.det = new nfse_ixmenia1.det[qtdSevicos];
+            int j = 0;
 
             for (int i = 0; i < envio.ComplementoServicos.Length; i++)
             {
-                Inf_NFSe.det[i] = new nfse_ixmenia1.det();
-                nfse_ixmenia1.det ListaServicosNFSe = Inf_NFSe.det[i];
+                // SO OS SERVICOS DESTE RPS
+                if (!envio.ComplementoServicos[i].IdentificacaoRps.Numero.Equals(rps.IdentificacaoRps.Numero))
+                    continue;
+                Inf_NFSe.det[j] = new nfse_ixmenia1.det();
+                nfse_ixmenia1.det ListaServicosNFSe = Inf_NFSe.det[j];
+                j++;
                 ListaServicosNFSe.serv = new nfse_ixmenia1.serv();
                 nfse_ixmenia1.serv Servico = ListaServicosNFSe.serv;
 

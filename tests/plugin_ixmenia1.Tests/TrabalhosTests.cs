@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using nfsetipos;
 using Xunit;
 
@@ -15,10 +17,11 @@ namespace plugin_ixmenia1.Tests
             ambiente.Dispose();
         }
 
-        private string Envia(Action<tcInfDeclaracaoPrestacaoServico> muda = null)
+        private string Envia(Action<tcInfDeclaracaoPrestacaoServico> muda = null, Action<BeltaroEnviarLoteRpsEnvio> mudaEnvio = null)
         {
             BeltaroEnviarLoteRpsEnvio envio = Ambiente.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml");
             muda?.Invoke(envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico);
+            mudaEnvio?.Invoke(envio);
             string resposta = "";
             ambiente.Plugin.BeltaroEnviarLoteRps(envio, ambiente.Url, ambiente.Certificado, ref resposta);
             return resposta;
@@ -70,6 +73,27 @@ namespace plugin_ixmenia1.Tests
         }
 
         [Fact]
+        public void EnviarLoteRpsSemIdentificacaoDoTomadorEComServicoDeOutroRps()
+        {
+            Assert.Contains("<Protocolo>1</Protocolo>", Envia(inf => inf.Tomador.IdentificacaoTomador = null));
+
+            BeltaroEnviarLoteRpsEnvio outro = Ambiente.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml");
+            outro.ComplementoServicos[0].IdentificacaoRps.Numero = "2";
+            outro.ComplementoServicos[0].Servico.Discriminacao = "Serviço do RPS 2";
+            Assert.Contains("<Protocolo>2</Protocolo>", Envia(null, envio => envio.ComplementoServicos = envio.ComplementoServicos.Concat(outro.ComplementoServicos).ToArray()));
+            Assert.DoesNotContain("Serviço do RPS 2", File.ReadAllText("integrador_nfse.log"));
+        }
+
+        [Fact]
+        public void EnviarLoteRpsDaTardeMandaAHoraEm24Horas()
+        {
+            Envia(inf => inf.Rps.DataEmissao = new DateTime(2026, 12, 11, 15, 30, 0));
+            string log = File.ReadAllText("integrador_nfse.log");
+            Assert.Contains("<dhTrans>2026-12-11 15:30:00</dhTrans>", log);
+            Assert.Contains("<hEmi>15:30</hEmi>", log);
+        }
+
+        [Fact]
         public void EnviarLoteRpsComSerieDiferenteDoConfiguradorDaE99()
         {
             string resposta = Envia(inf => inf.Rps.IdentificacaoRps.Serie = "2");
@@ -96,14 +120,16 @@ namespace plugin_ixmenia1.Tests
         }
 
         [Fact]
-        public void ConsultarLoteRpsNaoInutilizaQuandoOConfiguradorDizQueNao()
+        public void ConsultarLoteRpsENfseRpsNaoInutilizamQuandoOConfiguradorDizQueNao()
         {
             ambiente.Complemento("inutiliza_automaticamente", "N");
             Envia(inf => inf.Tomador.RazaoSocial = null);
             string resposta = ConsultaLote("1");
             Assert.Contains("<Codigo>0203</Codigo>", resposta);
             Assert.DoesNotContain("E90", resposta);
-            Assert.Contains("<Codigo>E90</Codigo>", ConsultaRps("1"));
+            resposta = ConsultaRps("1");
+            Assert.Contains("<Codigo>0401</Codigo>", resposta);
+            Assert.DoesNotContain("E90", resposta);
         }
 
         [Fact]
