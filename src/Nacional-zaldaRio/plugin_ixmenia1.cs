@@ -192,7 +192,7 @@ namespace plugins
                         resposta = "<EnviarLoteRpsResposta xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
 "<ListaMensagemRetorno><MensagemRetorno>" +
 "<Codigo>E99</Codigo>" +
-"<Mensagem>" + msgProtocolo + "</Mensagem>" +
+"<Mensagem>" + System.Security.SecurityElement.Escape(msgProtocolo) + "</Mensagem>" +
 "<Correcao>Corrigir dados de envio da nota NFS-e</Correcao>" +
 "</MensagemRetorno>" +
 "</ListaMensagemRetorno></EnviarLoteRpsResposta>";
@@ -311,7 +311,7 @@ namespace plugins
                         if ((elemList != null) && (elemList.Count > 0) && (elemList[0].InnerText.Equals("217")))
                             situacao = "2";
 
-                       listaErro = listaErro + "<MensagemRetorno><Codigo>" + motList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + motList[0].InnerText + "</Mensagem></MensagemRetorno>";
+                       listaErro = listaErro + "<MensagemRetorno><Codigo>" + motList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(motList[0].InnerText) + "</Mensagem></MensagemRetorno>";
 
                         resposta = "<ConsultarLoteRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><Situacao>" + situacao + "</Situacao>" +
                             "<ListaMensagemRetorno>" + listaErro + "</ListaMensagemRetorno></ConsultarLoteRpsResposta>";
@@ -436,7 +436,7 @@ namespace plugins
                     elemList = xmlDoc.GetElementsByTagName("mot", "*");
                     // RETORNAR XML COMP NFSE COM  <ListaMensagemRetorno> de NFSE
                     string listaErro = "";
-                    listaErro = listaErro + "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + elemList[0].InnerText + "</Mensagem></MensagemRetorno>";
+                    listaErro = listaErro + "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(elemList[0].InnerText) + "</Mensagem></MensagemRetorno>";
                     resposta = "<ConsultarNfseRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno>" + listaErro + "</ListaMensagemRetorno></ConsultarNfseRpsResposta>";
                     // INUTILIZA NUMERO DA NOTA
                     string listaErro2 = "";
@@ -527,7 +527,7 @@ namespace plugins
                     elemList = xmlDoc.GetElementsByTagName("mot", "*");
                     // RETORNAR XML COMP NFSE COM  <ListaMensagemRetorno> de NFSE
                     string listaErro = "";
-                    listaErro = listaErro + "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + elemList[0].InnerText + "</Mensagem></MensagemRetorno>";
+                    listaErro = listaErro + "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(elemList[0].InnerText) + "</Mensagem></MensagemRetorno>";
                     resposta = "<ConsultarNfseFaixaResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno>" + listaErro + "</ListaMensagemRetorno></ConsultarNfseFaixaResposta>";
                 }
 
@@ -617,7 +617,7 @@ namespace plugins
                     else
                     {
                         elemList = xmlDoc.GetElementsByTagName("mot", "*");
-                        requesta = "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + elemList[0].InnerText + "</Mensagem></MensagemRetorno>";
+                        requesta = "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(elemList[0].InnerText) + "</Mensagem></MensagemRetorno>";
                         resposta = "<CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno>" + requesta + "</ListaMensagemRetorno></CancelarNfseResposta>";
                     }
 
@@ -812,13 +812,18 @@ namespace plugins
                 else
                 {
                     elemList = xmlDoc.GetElementsByTagName("mensagem", "*");
-                    retorno = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno><MensagemRetorno><Codigo>E90</Codigo> <Mensagem>" + elemList[0].InnerText + "</Mensagem></MensagemRetorno></ListaMensagemRetorno></CancelarNfseResposta>";
+                    retorno = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno><MensagemRetorno><Codigo>E90</Codigo> <Mensagem>" + System.Security.SecurityElement.Escape(elemList[0].InnerText) + "</Mensagem></MensagemRetorno></ListaMensagemRetorno></CancelarNfseResposta>";
 
                 }
             }
             catch
             {
-                retorno = "";
+                retorno = "<CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno><MensagemRetorno>" +
+                    "<Codigo>E99</Codigo>" +
+                    "<Mensagem>Erro de exceção no plugin_ixmenia1</Mensagem>" +
+                    "<Correcao>Verficiar Log do integrador para identificar erro.</Correcao>" +
+                    "</MensagemRetorno>" +
+                    "</ListaMensagemRetorno></CancelarNfseResposta>";
             }
         }
 
@@ -1219,7 +1224,7 @@ namespace plugins
             inutiliza.cnpjContribuinte = cnpj;
             inutiliza.numeroSolicitacao = "1";
             inutiliza.dataSolicitacao = horaAgora;
-            inutiliza.horaSolicitacao = horaAgora.ToString("hh:mm");
+            inutiliza.horaSolicitacao = horaAgora.ToString("HH:mm");
 
             inutiliza.numerosInutilizados = new nfse_ixmenia1.inutilizar[1];
             inutiliza.numerosInutilizados[0] = new nfse_ixmenia1.inutilizar();
@@ -1493,7 +1498,7 @@ namespace plugins
             string CPFCNPJ = (elemList.Count > 0) ? elemList[0].InnerText : "";
             string DATACORR = "";
 
-            DATACORR = System.DateTime.Now.ToString("yyyy-MM-ddThh:mm:ss");
+            DATACORR = System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
 
 
             string retorno = "<RetCancelamento xmlns=\"\"><NfseCancelamento versao=\"2.01\"><Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse>" +
