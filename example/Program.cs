@@ -13,7 +13,7 @@ namespace example
     {
         public static int Main(string[] args)
         {
-            if (args.Length == 0)
+            if ((args.Length == 0) || ((args.Length == 1) && (args[0] != "Versao") && (args[0] != "RetornaURLs")))
             {
                 Console.Error.WriteLine("uso: dotnet run -- OPERACAO PEDIDO.xml [URL]");
                 return 1;
