@@ -1431,7 +1431,7 @@ namespace plugins
                                 mensagem = mensagem.Replace(">", ")");
                                 descErro = descErro.Replace("<", "(");
                                 descErro = descErro.Replace(">", ")");
-                                listaErro = listaErro + "<MensagemRetorno><Codigo>" + codDesc + "</Codigo><Mensagem>" + mensagem + "</Mensagem><Correcao>" + descErro + "</Correcao></MensagemRetorno>";
+                                listaErro = listaErro + "<MensagemRetorno><Codigo>" + codDesc + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(mensagem) + "</Mensagem><Correcao>" + descErro + "</Correcao></MensagemRetorno>";
                             }
 
                         }
