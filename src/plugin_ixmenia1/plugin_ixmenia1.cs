@@ -1022,9 +1022,9 @@ namespace plugins
                 nfse_ixmenia1.serv Servico = ListaServicosNFSe.serv;
 
                 ListaServicosNFSe.nItem = envio.ComplementoServicos[i].SeqServico;
-                Servico.cServ = envio.ComplementoServicos[i].Servico.CodigoTributacaoMunicipio.Replace(".", "").ToString();
+                Servico.cServ = envio.ComplementoServicos[i].Servico.CodigoTributacaoMunicipio.Replace(".", "");
                 if (envio.ComplementoServicos[i].Servico.ItemListaServico != null && (!envio.ComplementoServicos[i].Servico.ItemListaServico.Trim().Equals("0")))
-                    Servico.cLCServ = envio.ComplementoServicos[i].Servico.ItemListaServico.Replace(".", "").ToString();
+                    Servico.cLCServ = envio.ComplementoServicos[i].Servico.ItemListaServico.Replace(".", "");
                 Servico.xServ = envio.ComplementoServicos[i].Servico.Discriminacao;
                 Servico.localTributacao = envio.ComplementoServicos[i].Servico.CodigoMunicipio.ToString();
                 Servico.localVerifResServ = "1";
@@ -1037,7 +1037,6 @@ namespace plugins
                 Servico.vDesc = FormataValor(envio.ComplementoServicos[i].Servico.Valores.DescontoIncondicionado);
 
                 decimal ValorServicos = envio.ComplementoServicos[i].Servico.Valores.ValorServicos;
-                decimal ValorServicos2 = envio.ComplementoServicos[i].Servico.Valores.ValorServicos;
                 if (v.IssRetido == 1)
                 {
                     ListaServicosNFSe.ISSST = new nfse_ixmenia1.ISSST();
@@ -1045,7 +1044,7 @@ namespace plugins
                     {
                         ListaServicosNFSe.ISSST.pISSST = FormataValor(envio.ComplementoServicos[i].Servico.Valores.Aliquota);
                         ListaServicosNFSe.ISSST.vISSST = FormataValor(envio.ComplementoServicos[i].Servico.Valores.ValorIss);
-                        ListaServicosNFSe.ISSST.vBCST = FormataValor(ValorServicos2);
+                        ListaServicosNFSe.ISSST.vBCST = FormataValor(ValorServicos);
                     }
                     else
                     {
@@ -1058,7 +1057,7 @@ namespace plugins
                 {
                     if (!(orig.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.OptanteSimplesNacional == 1))
                     {
-                        Servico.vBCISS = FormataValor(ValorServicos2);
+                        Servico.vBCISS = FormataValor(ValorServicos);
                         Servico.pISS = FormataValor(envio.ComplementoServicos[i].Servico.Valores.Aliquota);
                         Servico.vISS = FormataValor(envio.ComplementoServicos[i].Servico.Valores.ValorIss);
                     }
@@ -1105,7 +1104,6 @@ namespace plugins
                     Servico.pRetPISPASEP = FormataValor(valor);
                     Servico.vRetPISPASEP = FormataValor(envio.ComplementoServicos[i].Servico.Valores.ValorPis);
                 }
-                decimal valen = envio.ComplementoServicos[i].Servico.Valores.ValorInss + envio.ComplementoServicos[i].Servico.Valores.ValorIr + envio.ComplementoServicos[i].Servico.Valores.ValorCofins + envio.ComplementoServicos[i].Servico.Valores.ValorCsll;
             } //fim do for
 
             Inf_NFSe.total = new nfse_ixmenia1.total();
@@ -1464,7 +1462,6 @@ namespace plugins
             else
             {
                 numero = protocolo.Trim();
-                numero = numero.Trim();
                 nfsecomum.Log.WriteLine("numero:" + numero);
             }
         }
@@ -1530,7 +1527,7 @@ namespace plugins
             nfsecomum.Log.WriteLine("serie:" + serie + "   nota:" + nfse);
             string[] registros = { cnpj, ".", serie, ".", nfse };
             string refNF = String.Concat(registros);
-            string CHAVE = BuscaChaveAcesso("" + refNF);
+            string CHAVE = BuscaChaveAcesso(refNF);
 
             string status = "1";
 
@@ -1549,8 +1546,6 @@ namespace plugins
                 DATACORR = DATACORR.Replace(" ", "T");
             }
             string incentivoFiscal = "2";
-            XmlNodeList DataEmissao = xmlDoc.GetElementsByTagName("DataEmissao", "*");
-            XmlNodeList CodigoVer = xmlDoc.GetElementsByTagName("CodigoVerificacao", "*");
             if (DATACORR.Length < 12)
                 DATACORR = DATACORR + "T00:00:00";
             string retorno = "<CompNfse><Nfse><InfNfse><Numero>" + numeroNfse + "</Numero><CodigoVerificacao>" + CHAVE +
