@@ -121,7 +121,7 @@ namespace plugins
             // RETORNAR O NUMERO DO PROTOCOLO
             Atualiza(envio.ComplementoLote.DadosPrestador.IdentificacaoPrestador.CpfCnpj.Item);
             string mensagem = "";
-            if (!ValidaSerie(envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie, envio.ComplementoLote.DadosPrestador.IdentificacaoPrestador.CpfCnpj.Item, ref mensagem))
+            if (!SerieDiferente(envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie, envio.ComplementoLote.DadosPrestador.IdentificacaoPrestador.CpfCnpj.Item, ref mensagem))
             {
                 nfse_ixmenia1.envioLote Envio = ConverteEnviarLoteRpsEnvio(envio.EnviarLoteRpsEnvio, envio);
 
@@ -1618,7 +1618,7 @@ namespace plugins
         }
 
         // USADO
-        public bool ValidaSerie(string serieEnvioDMS, string cnpj, ref string serieConfigurador)
+        public bool SerieDiferente(string serieEnvioDMS, string cnpj, ref string serieConfigurador)
         {
             serieConfigurador = Funcoes.FunGenericas.BuscaChaveConfigurador(cnpj).Trim();
             nfsecomum.Log.WriteLine("serieEnvioDMS:" + serieEnvioDMS + " serieConfigurador:" + serieConfigurador);
