@@ -178,13 +178,13 @@ namespace plugins
                 }
 
                 nfsecomum.Log.WriteLine(" NOTA ENVIADA ");
-                String requesta = webservice_prefeitura.enviarLoteNotas(xml);
-                nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+                String respostaPrefeitura = webservice_prefeitura.enviarLoteNotas(xml);
+                nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
 
                 string numeroProtocolo = "";
                 string msgProtocolo = "";
 
-                if (VerificaRetornoOK(requesta, ref numeroProtocolo, ref msgProtocolo) == false)
+                if (VerificaRetornoOK(respostaPrefeitura, ref numeroProtocolo, ref msgProtocolo) == false)
                 {
                     //PEGA MENSSAGEM DO ERRO PARA RETORNAR (msgProtocolo)
                     if (!msgProtocolo.Equals(""))
@@ -287,19 +287,19 @@ namespace plugins
                 {
                     webservice_prefeitura.ClientCertificates.Add(certificado);
                 }
-                string requesta = webservice_prefeitura.obterLoteNotaFiscal(xml);
-                nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+                string respostaPrefeitura = webservice_prefeitura.obterLoteNotaFiscal(xml);
+                nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
                 try
                 {
 
                     XmlDocument xmlDoc = new XmlDocument();
                     XmlNodeList elemList = null;
-                    xmlDoc.LoadXml(requesta);
+                    xmlDoc.LoadXml(respostaPrefeitura);
                     elemList = xmlDoc.GetElementsByTagName("sit", "*");
                     if ((elemList != null) && (elemList.Count > 0) && (elemList[0].InnerText.Equals("100")))
                     {
                         resposta = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ConsultarLoteRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><Situacao>4</Situacao>" +
-                        "<ListaNfse>" + MontaCompNfse(requesta, envio.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item) + "</ListaNfse></ConsultarLoteRpsResposta>";
+                        "<ListaNfse>" + MontaCompNfse(respostaPrefeitura, envio.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item) + "</ListaNfse></ConsultarLoteRpsResposta>";
                     }
                     else
                     {
@@ -417,19 +417,19 @@ namespace plugins
             {
                 webservice_prefeitura.ClientCertificates.Add(certificado);
             }
-            string requesta = webservice_prefeitura.obterLoteNotaFiscal(xml);
-            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+            string respostaPrefeitura = webservice_prefeitura.obterLoteNotaFiscal(xml);
+            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
             try
             {
 
                 XmlDocument xmlDoc = new XmlDocument();
                 XmlNodeList elemList = null;
-                xmlDoc.LoadXml(requesta);
+                xmlDoc.LoadXml(respostaPrefeitura);
                 elemList = xmlDoc.GetElementsByTagName("sit", "*");
                 if ((elemList != null) && (elemList.Count > 0) && (elemList[0].InnerText.Equals("100")))
                 {
                     resposta = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ConsultarNfseRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
-                    MontaCompNfse(requesta, envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item) + "</ConsultarNfseRpsResposta>";
+                    MontaCompNfse(respostaPrefeitura, envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item) + "</ConsultarNfseRpsResposta>";
                 }
                 else
                 {
@@ -508,19 +508,19 @@ namespace plugins
             {
                 webservice_prefeitura.ClientCertificates.Add(certificado);
             }
-            string requesta = webservice_prefeitura.obterLoteNotaFiscal(xml);
-            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+            string respostaPrefeitura = webservice_prefeitura.obterLoteNotaFiscal(xml);
+            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
             try
             {
 
                 XmlDocument xmlDoc = new XmlDocument();
                 XmlNodeList elemList = null;
-                xmlDoc.LoadXml(requesta);
+                xmlDoc.LoadXml(respostaPrefeitura);
                 elemList = xmlDoc.GetElementsByTagName("sit", "*");
                 if ((elemList != null) && (elemList.Count > 0) && (elemList[0].InnerText.Equals("100")))
                 {
                     resposta = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ConsultarNfseFaixaResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
-                    "<ListaNfse>" + MontaCompNfse(requesta, envio.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.Item) + "</ListaNfse></ConsultarNfseFaixaResposta>";
+                    "<ListaNfse>" + MontaCompNfse(respostaPrefeitura, envio.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.Item) + "</ListaNfse></ConsultarNfseFaixaResposta>";
                 }
                 else
                 {
@@ -600,25 +600,25 @@ namespace plugins
                 {
                     webservice_prefeitura.ClientCertificates.Add(certificado);
                 }
-                string requesta = webservice_prefeitura.cancelarNotaFiscal(xml);
-                nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+                string respostaPrefeitura = webservice_prefeitura.cancelarNotaFiscal(xml);
+                nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
                 try
                 {
 
                     XmlDocument xmlDoc = new XmlDocument();
                     XmlNodeList elemList = null;
-                    xmlDoc.LoadXml(requesta);
+                    xmlDoc.LoadXml(respostaPrefeitura);
                     elemList = xmlDoc.GetElementsByTagName("sit", "*");
                     if ((elemList != null) && (elemList.Count > 0) && (elemList[0].InnerText.Equals("100")))
                     {
                         resposta = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
-                        MontaRetCancelamento(requesta, envio) + "</CancelarNfseResposta>";
+                        MontaRetCancelamento(respostaPrefeitura, envio) + "</CancelarNfseResposta>";
                     }
                     else
                     {
                         elemList = xmlDoc.GetElementsByTagName("mot", "*");
-                        requesta = "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(elemList[0].InnerText) + "</Mensagem></MensagemRetorno>";
-                        resposta = "<CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno>" + requesta + "</ListaMensagemRetorno></CancelarNfseResposta>";
+                        respostaPrefeitura = "<MensagemRetorno><Codigo>" + elemList[0].InnerText.Substring(5, 4) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(elemList[0].InnerText) + "</Mensagem></MensagemRetorno>";
+                        resposta = "<CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><ListaMensagemRetorno>" + respostaPrefeitura + "</ListaMensagemRetorno></CancelarNfseResposta>";
                     }
 
 
@@ -733,10 +733,10 @@ namespace plugins
             {
                 webservice_prefeitura.ClientCertificates.Add(certificado);
             }
-            string requesta = webservice_prefeitura.inutilizacao(xml);
-            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+            string respostaPrefeitura = webservice_prefeitura.inutilizacao(xml);
+            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml(requesta);
+            xmlDoc.LoadXml(respostaPrefeitura);
             XmlNodeList elemList = null;
             try
             {
@@ -795,10 +795,10 @@ namespace plugins
             {
                 webservice_prefeitura.ClientCertificates.Add(certificado);
             }
-            string requesta = webservice_prefeitura.inutilizacao(xml);
-            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + requesta);
+            string respostaPrefeitura = webservice_prefeitura.inutilizacao(xml);
+            nfsecomum.Log.WriteLine("RESPOSTA\r\n" + respostaPrefeitura);
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml(requesta);
+            xmlDoc.LoadXml(respostaPrefeitura);
             XmlNodeList elemList = null;
 
             try
@@ -807,7 +807,7 @@ namespace plugins
                 if ((elemList != null) && (elemList.Count > 0))
                 {
                     retorno = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><CancelarNfseResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
-                    MontaRetCancelamentoInutilizacao(requesta, envio) + "</CancelarNfseResposta>";
+                    MontaRetCancelamentoInutilizacao(respostaPrefeitura, envio) + "</CancelarNfseResposta>";
                 }
                 else
                 {
